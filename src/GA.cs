@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using BrataRen.CityMerge.Analytics;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.LockerLibrary.Services.Analytics;
 

@@ -1,4 +1,3 @@
-using BrataRen.Framework.Libraries;
 using UnityEngine;
 
 namespace Game.Scripts

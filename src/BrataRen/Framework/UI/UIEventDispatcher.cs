@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Managers;
-using BrataRen.Framework.Services.Talk;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using BrataRen.Framework.Services.Talk.UI;
 using BrataRen.CityMerge.Data;
 
 namespace BrataRen.Framework.UI
@@ -281,6 +277,7 @@ namespace BrataRen.Framework.UI
 
 				if(navigationViews.Count > 0)
 				{
+					this.top.gameObject.SetActive(true);
 					AddViewInTransition(this.top);
 					transitionController.TransitionInView(this.top, OnTransitionInComplete);
 				}

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using BrataRen.Framework.Libraries.Extensions;
 using BrataRen.Framework.SceneAttach;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Game.Scripts.Controllers
 {

@@ -1,0 +1,8 @@
+namespace BrataRen.CityMerge.WorldArea
+{
+    public enum WorldType
+    {
+        City,
+        Winter
+    }
+}

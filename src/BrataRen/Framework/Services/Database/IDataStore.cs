@@ -1,0 +1,8 @@
+namespace BrataRen.Framework.Services.Database
+{
+    public interface IDataStore
+    {
+        bool HasKey(string key);
+        string GetString(string key, string defaultValue);
+    }
+}

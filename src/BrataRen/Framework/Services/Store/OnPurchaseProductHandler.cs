@@ -1,0 +1,6 @@
+using BrataRen.CityMerge.Data;
+
+namespace BrataRen.Framework.Services.Store
+{
+    public delegate void OnPurchaseProductHandler(StoreItemData item);
+}

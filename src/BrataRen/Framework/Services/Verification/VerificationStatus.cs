@@ -1,0 +1,8 @@
+namespace BrataRen.Framework.Services.Verification
+{
+    public enum VerificationStatus
+    {
+        Ok,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BrataRen.Framework.UI
+{
+    public class UIEventSystem : MonoBehaviour
+    {
+    }
+}
