@@ -61,11 +61,14 @@ namespace OnePF
 
         internal static void PurchaseAnswered(Purchase purchase, string error)
         {
-            if (purchase != null && purchaseSucceededEvent != null)
+            if (purchase != null)
             {
-                purchaseSucceededEvent(purchase);
+                if (purchaseSucceededEvent != null)
+                {
+                    purchaseSucceededEvent(purchase);
+                }
             }
-            else if (purchase == null && purchaseFailedEvent != null)
+            else if (purchaseFailedEvent != null)
             {
                 purchaseFailedEvent(error);
             }

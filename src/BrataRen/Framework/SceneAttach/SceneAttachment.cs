@@ -34,9 +34,10 @@ namespace BrataRen.Framework.SceneAttach
 
         public static void AddPauseListener(Action<bool> listener)
         {
-            lock (Instance.pauseListeners)
+            SceneAttachment attachment = Instance;
+            lock (attachment.pauseListeners)
             {
-                instance.pauseListeners.Add(listener);
+                attachment.pauseListeners.Add(listener);
             }
         }
 
