@@ -19,9 +19,20 @@ namespace Entitas
         void Execute();
     }
 
+    /// <summary>
+    /// Cleanup runs after every frame's Execute.
+    /// </summary>
     public interface ICleanupSystem : ISystem
     {
         void Cleanup();
+    }
+
+    /// <summary>
+    /// TearDown runs once, when the systems are done.
+    /// </summary>
+    public interface ITearDownSystem : ISystem
+    {
+        void TearDown();
     }
 
     public class Entity
@@ -59,6 +70,14 @@ namespace Entitas
             foreach (ICleanupSystem system in systems.OfType<ICleanupSystem>())
             {
                 system.Cleanup();
+            }
+        }
+
+        public void TearDown()
+        {
+            foreach (ITearDownSystem system in systems.OfType<ITearDownSystem>())
+            {
+                system.TearDown();
             }
         }
     }

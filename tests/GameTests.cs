@@ -142,6 +142,7 @@ namespace Tests
             Assert.Equal("3210", counted);
             Assert.InRange((DateTime.UtcNow - start).TotalSeconds, 2.5, 4.5);
             Assert.False(state.CrateTimerActive || state.WinterCrateTimerActive);
+            Assert.Equal(0f, state.WinterCrateTimerRemaining);
             Assert.Equal(0f, new DataProvider().GetFasterCrateRemainigTime());
         }
 
@@ -172,7 +173,7 @@ namespace Tests
                 combo.OnMerge(new Entity(), new Entity());
             }
 
-            Assert.Equal(new[] { "buildingsMerged", "buildingsMerged", "buildingsMerged", "mergeCombo2" }, Played);
+            Assert.Equal(new[] { "buildingsMerged", "buildingsMerged", "mergeCombo2", "mergeCombo3" }, Played);
         }
     }
 }

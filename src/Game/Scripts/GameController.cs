@@ -15,8 +15,8 @@ namespace Game.Scripts
 {
     /// <summary>
     /// The game's start. Awake sets up the services and the controllers' systems; Start initializes
-    /// them and joins the shop view to the gift box, Update executes them and OnDestroy cleans them
-    /// up. It is the controller registered for the shop view.
+    /// them and joins the shop view to the gift box, Update executes and cleans them up each frame,
+    /// and OnDestroy tears them down. It is the controller registered for the shop view.
     /// </summary>
     public class GameController : MonoBehaviour, IUIController
     {
@@ -77,12 +77,13 @@ namespace Game.Scripts
         private void Update()
         {
             systems.Execute();
+            systems.Cleanup();
         }
 
         private void OnDestroy()
         {
             Debug.Log("[GameController] OnDestroy");
-            systems.Cleanup();
+            systems.TearDown();
         }
 
         public void OnViewAppear()

@@ -268,6 +268,12 @@ namespace BrataRen.Framework.UI
 			// An alwaysShow view at the top blocks popping entirely, including views below it.
 			if (navigationViews.Count > 0 && !top.alwaysShow)
 			{
+				IUIController controller = GetController(this.top.viewId);
+				if (controller != null)
+				{
+					controller.OnViewDisappear();
+				}
+
 				AddViewInTransition(this.top);
 				transitionController.TransitionOutView(this.top, OnTransitionOutComplete);
 
@@ -277,6 +283,12 @@ namespace BrataRen.Framework.UI
 
 				if(navigationViews.Count > 0)
 				{
+					controller = GetController(this.top.viewId);
+					if (controller != null)
+					{
+						controller.OnViewAppear();
+					}
+
 					this.top.gameObject.SetActive(true);
 					AddViewInTransition(this.top);
 					transitionController.TransitionInView(this.top, OnTransitionInComplete);

@@ -44,13 +44,15 @@ namespace Game.Scripts.Controllers
 
             if (string.IsNullOrEmpty(www.error))
             {
+                www.Dispose();
                 resolve();
             }
             else
             {
-                // An error starts the request again as a new coroutine; reject is called only when
-                // the timeout passes.
-                SceneAttachment.AttachCoroutine(Connect(url, resolve, reject));
+                // An error starts the request again, with the same post data, as a new coroutine;
+                // reject is called only when the timeout passes.
+                www.Dispose();
+                SceneAttachment.AttachCoroutine(Connect(url, resolve, reject, postData));
             }
         }
     }

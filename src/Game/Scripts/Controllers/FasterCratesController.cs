@@ -55,6 +55,7 @@ namespace Game.Scripts.Controllers
                     RemainingTime--;
                     timeCounter = 0f;
                     gameDataContext.UpdateCrateTimerRemaining(RemainingTime);
+                    gameDataContext.UpdateWinterCrateTimerRemaining(RemainingTime);
                     if (RemainingTime <= 0)
                     {
                         active = false;

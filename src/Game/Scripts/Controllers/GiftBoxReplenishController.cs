@@ -14,7 +14,7 @@ namespace Game.Scripts.Controllers
     /// Tracks the free gift box cooldown for one world type; the claim time is persisted as UTC
     /// through the data provider, and the text and buttons are refreshed every frame from Execute.
     /// </summary>
-    public class GiftBoxReplenishController : IInitializeSystem, IExecuteSystem, ICleanupSystem
+    public class GiftBoxReplenishController : IInitializeSystem, IExecuteSystem, ITearDownSystem
     {
         private readonly GameDataContext _gameDataContext;
         private readonly WorldType _worldType;
@@ -204,7 +204,7 @@ namespace Game.Scripts.Controllers
             UpdateButtons();
         }
 
-        public void Cleanup()
+        public void TearDown()
         {
             _isRunning = false;
             if (_timer != null)

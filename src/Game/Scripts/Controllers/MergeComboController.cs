@@ -51,9 +51,10 @@ namespace Game.Scripts.Controllers
                 else
                 {
                     PersistComboPerks();
-                    // After Reset, the next merge takes the -1 branch and starts a new combo at
-                    // count 1.
+                    // The late merge starts a new combo at count 1.
                     Reset();
+                    _comboCount = 1;
+                    _lastMergeTime = DateTime.UtcNow.Ticks;
                     AudioController.Inst.PlayEffect("buildingsMerged", false, 1f, 1f);
                 }
             }
