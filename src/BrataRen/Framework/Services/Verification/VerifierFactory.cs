@@ -14,10 +14,7 @@ namespace BrataRen.Framework.Services.Verification
         }
 		public static IVerifier create(string platform, IHttpAdapter httpAdapter)
 		{
-			IVerifier ret = null;
-			ret = new GooglePlayVerifier(httpAdapter);
-			
-			return ret;
+			return new GooglePlayVerifier(httpAdapter);
 		}
 
 	    public static IVerifier create(string platform, ICoroutineController coroutineController)
