@@ -101,8 +101,7 @@ namespace BrataRen.Framework.Services.UserService
 		/// </summary>
 		private string GenerateUserId()
 		{
-			string uniqueIdentifier = null;
-			uniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
+			string uniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 
 			if (uniqueIdentifier == null || uniqueIdentifier == string.Empty || uniqueIdentifier == "cd9e459ea708a948d5c2f5a6ca8838cf")
             {
