@@ -1,7 +1,5 @@
 using Entitas;
 using BrataRen.CityMerge.Data;
-using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Database;
 using UnityEngine;
 
 namespace Game.Scripts.Controllers
@@ -25,8 +23,6 @@ namespace Game.Scripts.Controllers
 
         public void Initialize()
         {
-            IDataStore datastore = ServiceLocator.Instance.GetService<IDataStore>();
-
             RemainingTime =  _dataProvider.GetFasterCrateRemainigTime();
             
             Debug.Log(" başladı : " + RemainingTime);
