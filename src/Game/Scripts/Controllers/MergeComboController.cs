@@ -51,11 +51,10 @@ namespace Game.Scripts.Controllers
                 else
                 {
                     PersistComboPerks();
-                    // The late merge starts a new combo at count 1.
+                    // After Reset, this late merge takes the -1 branch and starts a new combo at
+                    // count 1.
                     Reset();
-                    _comboCount = 1;
-                    _lastMergeTime = DateTime.UtcNow.Ticks;
-                    AudioController.Inst.PlayEffect("buildingsMerged", false, 1f, 1f);
+                    OnMerge(dragged, collided);
                 }
             }
         }
